@@ -135,6 +135,7 @@ public class PowerupController : MonoBehaviour
                             dir.y += 4;
                             SummonBalls(pos, dir);
                             SoundManager.instance.RandomizeSfx(gm.aud, me.clip);
+                            ReturnToPool();
                             return;
 
                         }

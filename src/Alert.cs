@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The menu's alert box.
+/// </summary>
+public class Alert : MonoBehaviour
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The level select's paged scroll view.
+/// </summary>
+public class ScrollSnapRect : MonoBehaviour
+{
+}
