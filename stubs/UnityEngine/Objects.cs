@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -30,13 +31,9 @@ namespace UnityEngine
             => Engine.Instantiate(original, (position, rotation));
         public static void Destroy(Object obj, float t = 0f) => Engine.Destroy(obj, t);
         public static void DontDestroyOnLoad(Object target) => Engine.KeepOnLoad(((target as Component)?.gameObject ?? (GameObject)target).transform);
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            foreach (GameObject go in Engine.objects)
-                if (go.activeInHierarchy && go.GetComponent<T>() is T found)
-                    return found;
-            return null;
-        }
+        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
+        public static T[] FindObjectsOfType<T>() where T : Object
+            => Engine.objects.Where(go => go.activeInHierarchy).SelectMany(go => go.components.OfType<T>()).ToArray();
     }
 
     public sealed class GameObject : Object
