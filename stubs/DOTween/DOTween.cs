@@ -55,7 +55,7 @@ namespace DG.Tweening
                     continue;
                 }
                 t.elapsed += deltaTime;
-                bool done = t.elapsed >= t.duration;
+                bool done = t.elapsed >= t.duration - 1e-4f;
                 t.apply(done ? 1f : t.elapsed / t.duration);
                 if (done)
                 {
