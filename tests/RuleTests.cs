@@ -1,0 +1,116 @@
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>The rules that the jobs rest on, each with its branches.</summary>
+public class RuleTests
+{
+    [Fact]
+    public void WonKeepsBestScoresAndUnlocksOnlyFromTheHighestLevel()
+    {
+        using Play p = new Play();
+        p.ToMenu();
+        GameController gc = p.Gc;
+        gc.selectedLevel = gc.GetLevel(1);
+        Assert.True(gc.Won(30, 3, 0, 0));
+        Assert.Equal(2, gc.Level);
+        // A replay records its score but unlocks nothing; a tie is not a new best.
+        Assert.False(gc.Won(30, 3, 0, 0));
+        Assert.True(gc.Won(31, 3, 0, 0));
+        Assert.Equal(2, gc.Level);
+        gc.selectedLevel = gc.GetLevel(2);
+        Assert.True(gc.Won(50, 13, 0, 0));
+        Assert.Equal(3, gc.Level);
+        // Growing the scores for level 2 kept level 1's best.
+        Assert.Equal(31, gc.GetScore(1));
+        Assert.Equal(81, gc.GetMyScore());
+    }
+
+    [Fact]
+    public void ScoreResizeKeepsTheEntriesBelowTheOldLength()
+    {
+        using Play p = new Play();
+        int[] scores = { 0, 5, 6, 7 };
+        p.Gc.ScoreResize(5, ref scores);
+        Assert.Equal(new[] { 0, 5, 6, 7, 0, 0 }, scores);
+    }
+
+    [Fact]
+    public void ASaveThatIsNotJsonIsReplacedByAFreshOne()
+    {
+        using Play p = new Play("{ not json");
+        p.ToMenu();
+        JObject save = JObject.Parse(File.ReadAllText(Path.Combine(p.Data, "settings.dat")));
+        Assert.Equal(1, (int)save["level"]);
+        Assert.Equal(p.Gc.PlayerID, (string)save["playerID"]);
+        Assert.NotEqual("null", p.Gc.PlayerID);
+    }
+
+    [Fact]
+    public void ALockedLevelDoesNotStart()
+    {
+        using Play p = new Play();
+        p.Do("wait 3", "level 2", "wait 5");
+        Assert.Equal("Main", SceneManager.GetActiveScene().name);
+        Assert.False(p.Gc.HasLevelStarted);
+    }
+
+    [Fact]
+    public void ThePaddleSendsTheBallOffAtAnAngleSetByWhereItHits()
+    {
+        using Play p = new Play();
+        p.StartLevel(1);
+        Ball ball = p.Gm.balls.Single();
+        Rigidbody rb = ball.GetComponent<Rigidbody>();
+        // The paddle is 2 wide: an offset of 1, its edge, gives x = 1 / (2 * 2), sent along (2x, 1).
+        ball.transform.position = p.Gm.paddle.transform.position + new Vector3(1f, 0.35f, 0f);
+        ball.PaddleShot();
+        Assert.Equal(new Vector3(0.5f, 1f, 0f).normalized * p.Gm.ballSpeed, rb.velocity);
+        ball.transform.position = p.Gm.paddle.transform.position + new Vector3(-0.5f, 0.35f, 0f);
+        ball.PaddleShot();
+        Assert.Equal(new Vector3(-0.25f, 1f, 0f).normalized * p.Gm.ballSpeed, rb.velocity);
+    }
+
+    [Fact]
+    public void APoolReusesItsCopiesAndDestroysForeignOnes()
+    {
+        using Play p = new Play();
+        p.StartLevel(1);
+        GameObject ball = p.Gm.ballBool.GetObject();
+        p.Gm.ballBool.ReturnObject(ball);
+        Assert.False(ball.activeSelf);
+        Assert.Same(ball, p.Gm.ballBool.GetObject());
+        p.Gm.powerupBool.ReturnObject(ball);
+        p.Do("wait 0.1");
+        Assert.True(ball == null);
+    }
+
+    [Fact]
+    public void MutedPrefsSilenceMusicAndEffects()
+    {
+        using Play p = new Play(prefs: "{\"SoundSettings\":0,\"SoundSFX\":0}");
+        p.ToMenu();
+        Assert.Null(SoundManager.instance.musicSource.clip);
+        p.Do("music off");
+        Assert.False(SoundManager.instance.efxSource.isPlaying);
+    }
+
+    [Fact]
+    public void ACaughtSplitPickupGoesBackToItsPool()
+    {
+        using Play p = new Play();
+        p.StartLevel(1);
+        p.Do("tap", "wait 0.2");
+        GameObject pickup = p.Gm.powerupBool.GetObject();
+        PowerupController pc = pickup.GetComponent<PowerupController>();
+        pc.myType = PowerupType.Split;
+        pc.Setup();
+        pickup.transform.position = p.Gm.paddle.transform.position;
+        p.Do("wait 0.1");
+        Assert.False(pickup.activeSelf);
+        Assert.Equal(3, p.Gm.balls.Count(b => b.ballInPlay));
+    }
+}
