@@ -216,6 +216,7 @@ public static class Game
         tr.levelSelectPanel = levelSelect.AddComponent<UIPanel>();
         tr.lc = levelSelect.AddComponent<LevelController>();
         tr.lc.cells = Enumerable.Range(1, levelCount).Select(i => Label("Cell" + i, levelSelect.transform)).ToArray();
+        tr.lc.cellsPerPage = 2;
 
         tr.LevelUIGO = Obj("LevelUI", t, active: false);
         Transform level = tr.LevelUIGO.transform;

@@ -48,7 +48,7 @@ public class JobTests
     [Fact]
     public void MenuShowsEveryLevelOnTheCurrentPage()
     {
-        using Play p = new Play("{\"level\":2,\"scores\":[0,40]}");
+        using Play p = new Play("{\"level\":3,\"scores\":[0,40]}");
         p.Do("wait 1");
         Assert.True(p.Ui.loadingImage.gameObject.activeSelf);
         float angle = p.Ui.loadingImage.eulerAngles.z;
@@ -56,8 +56,8 @@ public class JobTests
         Assert.NotEqual(angle, p.Ui.loadingImage.eulerAngles.z);
         p.ToMenu();
         Assert.False(p.Ui.loadingImage.gameObject.activeSelf);
-        Assert.Equal(new[] { "1 best 40", "2 best 0", "3 locked", "4 locked" }, p.Ui.lc.cells.Select(c => c.text));
-        Assert.Equal(0, p.Ui.lc.page);
+        Assert.Equal(new[] { "1 best 40", "2 best 0", "3 best 0", "4 locked" }, p.Ui.lc.cells.Select(c => c.text));
+        Assert.Equal(1, p.Ui.lc.page);
         Assert.False(p.Ui.levelSelectPanel.gameObject.activeSelf);
         Assert.False(p.Ui.SettingsPanel.gameObject.activeSelf);
         Assert.Contains(p.Ui.tipsText[0].text, p.Ui.tips);
@@ -165,17 +165,22 @@ public class JobTests
     }
 
     [Fact]
-    public void AfterAWinTheMenuOffersTheNextLevel()
+    public void AfterAWinNextAndMenuLeadOn()
     {
         using Play p = new Play();
         p.WinLevelOne();
-        p.Do("menu", "wait 5");
-        Assert.Equal("Main", SceneManager.GetActiveScene().name);
-        Assert.Equal("2 best 0", p.Ui.lc.cells[1].text);
-        p.Do("level 2", "wait 4");
+        p.Do("next", "wait 3");
+        Assert.Equal(2, p.Gc.selectedLevel.level);
         Assert.Equal(13, p.Gm.bricks.Count);
         Assert.False(p.Ui.winGO.gameObject.activeSelf);
+        Assert.False(p.Ui.gameoverPanel.gameObject.activeSelf);
         Assert.True(p.Ui.topPanGO.activeSelf);
+        // The centre bomb's fire takes every brick of level 2.
+        p.Do("tap", "wait 6", "menu", "wait 5");
+        Assert.Equal("Main", SceneManager.GetActiveScene().name);
+        Assert.Equal("3 best 0", p.Ui.lc.cells[2].text);
+        p.Do("level 3", "wait 4");
+        Assert.Equal(7, p.Gm.bricks.Count);
     }
 
     [Fact]
