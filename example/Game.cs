@@ -24,6 +24,7 @@ public static class Game
         new[] { "12321", "2b1b2", "1.b.1" },
         new[] { "rrirr", "x....", "..p.." },
         new[] { "1y1y1", "c.1.f", "11111" },
+        new[] { ".....", ".....", "1111.", "2222.", "3333.", "1111.", "2222." },
     };
 
     public static void Setup(string dataPath, int seed, string serverUrl)

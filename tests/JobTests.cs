@@ -56,7 +56,7 @@ public class JobTests
         Assert.NotEqual(angle, p.Ui.loadingImage.eulerAngles.z);
         p.ToMenu();
         Assert.False(p.Ui.loadingImage.gameObject.activeSelf);
-        Assert.Equal(new[] { "1 best 40", "2 best 0", "3 best 0", "4 locked" }, p.Ui.lc.cells.Select(c => c.text));
+        Assert.Equal(new[] { "1 best 40", "2 best 0", "3 best 0", "4 locked", "5 locked" }, p.Ui.lc.cells.Select(c => c.text));
         Assert.Equal(1, p.Ui.lc.page);
         Assert.False(p.Ui.levelSelectPanel.gameObject.activeSelf);
         Assert.False(p.Ui.SettingsPanel.gameObject.activeSelf);
