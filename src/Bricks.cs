@@ -163,7 +163,7 @@ public class Bricks : MonoBehaviour {
         }
         // colors is indexed by strength-1, so it needs at least as many entries as the highest
         // strength.
-        _renderer.material.color = colors[strength - 1];
+        SetColor(colors[strength - 1]);
     }
 
     public void SetColor(Color color)

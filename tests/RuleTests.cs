@@ -113,4 +113,40 @@ public class RuleTests
         Assert.False(pickup.activeSelf);
         Assert.Equal(3, p.Gm.balls.Count(b => b.ballInPlay));
     }
+
+    [Fact]
+    public void ARoundedBrickTakesThreeHitsAndBrightensFromItsOwnColour()
+    {
+        using Play p = new Play("{\"level\":3}");
+        p.StartLevel(3);
+        Bricks rounded = p.Gm.bricks.First(b => b.rounded);
+        Ball ball = p.Gm.balls.Single();
+        // Dropped on the brick from above, the ball bounces between it and the top wall.
+        ball.Shot(Vector2.zero);
+        ball.transform.position = rounded.transform.position + new Vector3(0f, 0.5f, 0f);
+        ball.GetComponent<Rigidbody>().velocity = new Vector3(0f, -6f, 0f);
+        p.Do("wait 0.1");
+        Assert.Equal(2, rounded.strength);
+        Color c = rounded.GetComponent<Renderer>().material.color;
+        Assert.Equal((0.7f, 1.3f, 0.7f, 1f), (c.r, c.g, c.b, c.a));
+        p.Do("wait 1");
+        Assert.DoesNotContain(rounded, p.Gm.bricks);
+        Assert.Equal("4", p.Ui.scoreText[0].text);
+    }
+
+    [Fact]
+    public void ARepeatSpeedPickupRestartsItsTimer()
+    {
+        using Play p = new Play();
+        p.StartLevel(1);
+        float normal = p.Gm.ballSpeed;
+        p.Gm.SpeedUp(true);
+        Assert.Equal(normal * p.Gm.speedUpFactor, p.Gm.ballSpeed);
+        p.Do("wait 6");
+        p.Gm.SpeedUp(false);
+        p.Do("wait 6");
+        Assert.Equal(normal * p.Gm.slowDownFactor, p.Gm.ballSpeed);
+        p.Do("wait 4.5");
+        Assert.Equal(normal, p.Gm.ballSpeed);
+    }
 }
