@@ -141,7 +141,6 @@ public static class Game
         pc.spawnClip = new AudioClip("powerup-spawn");
         pc.fireBallPref = fireBall;
         GameObject icon = Obj("Icon", go.transform);
-        Paint(icon, Color.white);
         pc.graphic = icon.AddComponent<SpriteRenderer>();
         Obj("Sticky", go.transform, active: false).AddComponent<Animator>();
         return go;
