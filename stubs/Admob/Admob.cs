@@ -6,9 +6,7 @@ namespace admob
 
     public class AdSize
     {
-        public static readonly AdSize BANNER = new AdSize(320, 50);
-        public readonly int width, height;
-        public AdSize(int width, int height) { this.width = width; this.height = height; }
+        public static readonly AdSize BANNER = new AdSize();
     }
 
     public static class AdPosition

@@ -17,7 +17,7 @@ namespace UnityEngine
         public static int frameCount { get; private set; }
         internal static float frameLength => 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60);
 
-        internal static void Reset() { timeD = 0; deltaTime = 0; frameCount = 0; }
+        internal static void Reset() { timeD = 0; deltaTime = 0; frameCount = 0; timeScale = 1f; }
         internal static void Advance()
         {
             frameCount++;

@@ -38,7 +38,7 @@ namespace UnityEngine
             }
             objects.Clear(); coroutines.Clear(); destroyQueue.Clear(); loads.Clear(); scenes.Clear(); Errors.Clear();
             heldBack = null; activeScene = ""; guiClick = null;
-            Time.Reset(); Time.timeScale = 1f;
+            Time.Reset();
             Input.Reset();
             Physics.Reset();
             DG.Tweening.DOTween.Clear();

@@ -86,7 +86,6 @@ namespace UnityEngine
         public static float Abs(float f) => Math.Abs(f);
         public static int Min(int a, int b) => Math.Min(a, b);
         public static float Min(float a, float b) => Math.Min(a, b);
-        public static float Max(float a, float b) => Math.Max(a, b);
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
         public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
     }

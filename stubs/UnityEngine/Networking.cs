@@ -21,8 +21,6 @@ namespace UnityEngine.Networking
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         readonly HttpRequestMessage request;
         public Result result { get; private set; }
-        public long responseCode { get; private set; }
-        public string text { get; private set; }
 
         UnityWebRequest(HttpMethod method, string url, HttpContent content)
         {
@@ -40,8 +38,6 @@ namespace UnityEngine.Networking
                 try
                 {
                     HttpResponseMessage response = await client.SendAsync(request);
-                    responseCode = (long)response.StatusCode;
-                    text = await response.Content.ReadAsStringAsync();
                     result = response.IsSuccessStatusCode ? Result.Success : Result.ProtocolError;
                 }
                 catch (Exception)

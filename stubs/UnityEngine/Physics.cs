@@ -59,18 +59,14 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public float distance;
-        public Vector3 point;
         public Collider collider;
-        public Transform transform => collider.transform;
     }
 
     public struct LayerMask
     {
         /// <summary>The project's layer table; the start names its own layers.</summary>
         public static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };
-        public int value;
         public static int NameToLayer(string layerName) => Array.IndexOf(names, layerName);
-        public static implicit operator int(LayerMask mask) => mask.value;
     }
 
     public static class Physics
@@ -222,7 +218,7 @@ namespace UnityEngine
                 if (t >= 0 && t <= best)
                 {
                     best = t;
-                    hitInfo = new RaycastHit { distance = t, point = origin + direction * t, collider = c };
+                    hitInfo = new RaycastHit { distance = t, collider = c };
                 }
             }
             return hitInfo.collider is object;
