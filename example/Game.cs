@@ -330,7 +330,7 @@ public static class Game
             case "menu" when endPanelUp: gc.Click(); gc.IsGameOver = true; break;
             case "music" when arg == "off": gc.Click(); SoundManager.instance.StopBackground(); break;
             case "music" when arg == "on": gc.Click(); SoundManager.instance.PlayAll(); break;
-            case "share" when Object.FindObjectOfType<ShareApp>() != null: gc.Click(); Object.FindObjectOfType<ShareApp>().shareText(); break;
+            case "share" when Object.FindObjectOfType<ShareApp>() is ShareApp share: gc.Click(); share.shareText(); break;
             case "banner": Engine.ClickGUI("showbanner"); Engine.Frame(); break;
             case "pause": Engine.Pause(true); break;
             case "resume": Engine.Pause(false); break;

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json;
 
 namespace UnityEngine
@@ -53,16 +54,7 @@ namespace UnityEngine
     {
         public float fieldOfView = 60f;
 
-        public static Camera main
-        {
-            get
-            {
-                foreach (GameObject go in Engine.objects)
-                    if (go.activeInHierarchy && go.CompareTag("MainCamera") && go.GetComponent<Camera>() is Camera c)
-                        return c;
-                return null;
-            }
-        }
+        public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera"));
 
         /// <summary>The point at depth z along the view; a negative z mirrors it through the camera.</summary>
         public Vector3 ScreenToWorldPoint(Vector3 p)

@@ -61,7 +61,7 @@ namespace UnityEngine
         public static void PointerMove(Vector3 position) { Input.mousePosition = position; }
         public static void PointerUp() { Input.held = false; Input.up = true; }
         public static void ClickGUI(string label) { guiClick = label; }
-        public static void Pause(bool paused) { foreach (MonoBehaviour mb in Behaviours()) if (mb.live) Send(mb, "OnApplicationPause", paused); }
+        public static void Pause(bool paused) { foreach (MonoBehaviour mb in Object.FindObjectsOfType<MonoBehaviour>()) if (mb.live) Send(mb, "OnApplicationPause", paused); }
         public static void Quit() { PlayerPrefs.Save(); }
 
         /// <summary>Runs frames for the given seconds of game time at the target frame rate.</summary>
@@ -74,13 +74,14 @@ namespace UnityEngine
         public static void Frame()
         {
             Time.Advance();
-            foreach (MonoBehaviour mb in Behaviours())
+            // One snapshot serves the whole frame; what is made during it starts in the next.
+            MonoBehaviour[] all = Object.FindObjectsOfType<MonoBehaviour>();
+            foreach (MonoBehaviour mb in all)
                 if (mb.live && !mb.started && !mb.destroyed)
                 {
                     mb.started = true;
                     Send(mb, "Start");
                 }
-            List<MonoBehaviour> all = Behaviours().Where(mb => mb.started).ToList();
             if (Time.deltaTime > 0)
             {
                 Each(all, "FixedUpdate");
@@ -106,12 +107,10 @@ namespace UnityEngine
             guiClick = null;
         }
 
-        static List<MonoBehaviour> Behaviours() => objects.ToList().SelectMany(go => go.components.OfType<MonoBehaviour>()).ToList();
-
-        static void Each(List<MonoBehaviour> all, string message)
+        static void Each(MonoBehaviour[] all, string message)
         {
             foreach (MonoBehaviour mb in all)
-                if (mb.live && !mb.destroyed && mb.enabled)
+                if (mb.started && mb.live && !mb.destroyed && mb.enabled)
                     Send(mb, message);
         }
 

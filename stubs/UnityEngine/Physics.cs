@@ -72,7 +72,7 @@ namespace UnityEngine
     public static class Physics
     {
         static readonly HashSet<(int, int)> ignored = new HashSet<(int, int)>();
-        // Pairs in contact after the last step, keyed by collider ids; the value says whether it is a trigger contact.
+        // Pairs in contact after the last step, the collider with the lower id first; the value says whether it is a trigger contact.
         static readonly Dictionary<(Collider, Collider), bool> contacts = new Dictionary<(Collider, Collider), bool>();
 
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
@@ -83,23 +83,23 @@ namespace UnityEngine
 
         internal static void Reset() { ignored.Clear(); contacts.Clear(); }
 
-        static List<Collider> Colliders() => Engine.objects.Where(go => go.activeInHierarchy)
-            .SelectMany(go => go.components.OfType<Collider>()).Where(c => c.enabled).ToList();
+        static List<Collider> Colliders() => Object.FindObjectsOfType<Collider>().Where(c => c.enabled).ToList();
 
         internal static void Step(float dt)
         {
-            foreach (Rigidbody rb in Engine.objects.Where(go => go.activeInHierarchy).SelectMany(go => go.components.OfType<Rigidbody>()).ToList())
+            foreach (Rigidbody rb in Object.FindObjectsOfType<Rigidbody>())
                 if (!rb.isKinematic && rb.transform.parent is null)
                     rb.transform.position += rb.velocity * dt;
 
             List<Collider> all = Colliders();
+            Dictionary<Collider, Rigidbody> bodies = all.ToDictionary(c => c, c => c.attachedRigidbody);
             var touching = new HashSet<(Collider, Collider)>();
             var messages = new List<Action>();
             for (int i = 0; i < all.Count; i++)
                 for (int j = i + 1; j < all.Count; j++)
                 {
                     Collider a = all[i].id < all[j].id ? all[i] : all[j], b = ReferenceEquals(a, all[i]) ? all[j] : all[i];
-                    Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+                    Rigidbody ra = bodies[a], rb = bodies[b];
                     if (ReferenceEquals(a.gameObject, b.gameObject) || (ra is null && rb is null) || ignored.Contains((a.gameObject.layer, b.gameObject.layer)))
                         continue;
                     bool trigger = a.isTrigger || b.isTrigger;
