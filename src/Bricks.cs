@@ -356,7 +356,8 @@ public class Bricks : MonoBehaviour {
     {
         if(MoverAxies ==Axies.Y)
         {
-            if (transform.position.y < -3f)
+            // Turns only while heading on past y = -3 or past the row it started in.
+            if (transform.position.y < -3f && dir < 0 || transform.position.y > posY && dir > 0)
             {
                 ReverseMove(true);
             }
@@ -386,8 +387,8 @@ public class Bricks : MonoBehaviour {
             moveTween = transform.DOMoveX(transform.position.x + steps * dir, steps/2f).SetEase(easeType).OnComplete(delegate { ReverseMove(); });
         } else
         {
-            // A vertical mover travels 30 units over 15 s and turns back only when it drops below
-            // y = -3.
+            // A vertical mover heads 30 units away over 15 s and MoverLateUpdate turns it back
+            // below y = -3 and above its starting row.
             moveTween = transform.DOMoveY(transform.position.y + 30f * dir, 15f).SetEase(easeType);
             
         }

@@ -135,6 +135,24 @@ public class RuleTests
     }
 
     [Fact]
+    public void AVerticalMoverGoesDownAndBackWithinTheField()
+    {
+        using Play p = new Play("{\"level\":4}");
+        p.StartLevel(4);
+        Transform mover = p.Gm.bricks.First(b => b.mover && b.MoverAxies == Axies.Y).transform;
+        float low = 9f, high = -9f;
+        for (int i = 0; i < 40; i++)
+        {
+            p.Do("wait 0.5");
+            low = System.Math.Min(low, mover.position.y);
+            high = System.Math.Max(high, mover.position.y);
+        }
+        // It turns just below y = -3 and again at its own row, 4.5, so a ball can still reach it.
+        Assert.InRange(low, -3.1f, -2.5f);
+        Assert.InRange(high, 4f, 4.6f);
+    }
+
+    [Fact]
     public void ARepeatSpeedPickupRestartsItsTimer()
     {
         using Play p = new Play();
