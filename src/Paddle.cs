@@ -28,6 +28,7 @@ public class Paddle : MonoBehaviour {
     float mainScaleX = 0;
 
     Coroutine sizeRoutine;
+    Coroutine animatingRoutine;
 
     public AudioClip growClip, shrinkClip;
     // Use this for initialization
@@ -147,8 +148,11 @@ public class Paddle : MonoBehaviour {
 
     IEnumerator GetMaxXRoutine()
     {
-        // 0.31 s outlasts the 0.3 s tween, so the last pass sees the final width.
-        StartCoroutine(ChangeAnimatingAfter(.31f));
+        // 0.31 s outlasts the 0.3 s tween, so the last pass sees the final width; a new change
+        // restarts the timer so that it outlasts the new tween.
+        if(animatingRoutine != null)
+            StopCoroutine(animatingRoutine);
+        animatingRoutine = StartCoroutine(ChangeAnimatingAfter(.31f));
         while(animating)
         {
             GetMaxPosX();
