@@ -47,6 +47,9 @@ public class Ball : MonoBehaviour {
     public float minVelocity = 3f;
     private float minVelX = 1.5f;
     private bool mouseDown;
+    // A press or release shows for one frame, and a frame may pass with no physics step, so Update
+    // keeps them for the next FixedUpdate.
+    private bool pressed, released;
 
     private SoundManager sm;
     private GM gm;
@@ -105,6 +108,11 @@ public class Ball : MonoBehaviour {
         }
     }
 
+    void Update () {
+        pressed |= Input.GetMouseButtonDown(0);
+        released |= Input.GetMouseButtonUp(0);
+    }
+
     void FixedUpdate () {
         if (gm.Quit)
         {
@@ -113,9 +121,11 @@ public class Ball : MonoBehaviour {
         }
 
         float ballSpeed = gm.ballSpeed;
+        bool down = pressed, up = released;
+        pressed = released = false;
         // A press only counts as a launch if the release comes within 0.1 s, because
         // KillMouseDownRoutine clears mouseDown after that.
-        if (Input.GetMouseButtonDown(0))
+        if (down)
         {
             mouseDown = true;
             // Each new press restarts the 0.1 s window instead of stacking timers.
@@ -126,7 +136,7 @@ public class Ball : MonoBehaviour {
             MouseDownRemoverRoutine = StartCoroutine("KillMouseDownRoutine");
         }
 
-        if (Input.GetMouseButtonUp(0) && !ballInPlay && mouseDown)
+        if (up && !ballInPlay && mouseDown)
         {
             Shot(Vector2.zero);
             PaddleShot();
