@@ -465,6 +465,7 @@ public class Ball : MonoBehaviour {
         if (Magic)
         {
             ResetMagicBall();
+            Magic = false;
             DestroyAllBalls();
         }
 
@@ -492,7 +493,6 @@ public class Ball : MonoBehaviour {
         GetComponent<Light>().enabled = false;
 
         tarial.startLifetime = defaultTarialLifetime;
-        Magic = false;
     }
 
     void DestroyAllBalls()
