@@ -80,7 +80,7 @@ public class Bricks : MonoBehaviour {
     private void Start()
     {
         gm = GM.instance;
-        sm = sm = SoundManager.instance;
+        sm = SoundManager.instance;
         gm.bricks.Add(this);
         if (mover)
         {
