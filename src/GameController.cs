@@ -584,7 +584,7 @@ class PlayerData
     }
 
     [OnDeserializing]
-    private void SetCountryRegionDefault(StreamingContext sc)
+    private void SetPlayerIDDefault(StreamingContext sc)
     {
         playerID = "null";
     }
