@@ -9,7 +9,7 @@ public class Paddle : MonoBehaviour {
     private float ypos;
     private float max_position_x = 0;
 
-    private bool flag = false;
+    private bool moveToTarget = false;
 
     private Vector3 
         target_position,
@@ -61,15 +61,15 @@ public class Paddle : MonoBehaviour {
         {
             current_position = Input.mousePosition;            
             LeftMouseDrag();            
-            flag = true;
+            moveToTarget = true;
         }
 
-        if (flag)
+        if (moveToTarget)
         {
             transform.position = target_position;
 
             if (transform.position == target_position)            
-                flag = false;
+                moveToTarget = false;
         }
     }
 
