@@ -181,7 +181,7 @@ public class Ball : MonoBehaviour {
             
             // Speed is forced back to gm.ballSpeed every physics step; the boosts below keep the
             // ball out of near-flat paths. For example, y = 2 becomes 2.4 when minVelocity is 3.
-            Vector2 velocity = (Vector2)rb.velocity.normalized * gm.ballSpeed;
+            Vector2 velocity = rb.velocity.normalized * gm.ballSpeed;
             if (Mathf.Abs(velocity.y) < minVelocity)
             {
                 velocity.y *= 1.2f;
@@ -216,9 +216,7 @@ public class Ball : MonoBehaviour {
     {
         float offset = ballPos.x - paddlePos.x;
         
-        float x = offset / (paddleWidth * 2f);
-
-        return x;
+        return offset / (paddleWidth * 2f);
     }
 
     public void Stick()
@@ -381,7 +379,7 @@ public class Ball : MonoBehaviour {
         {
             if (!FireBall)
             {
-                GameObject go = Instantiate(explossion, transform.position, explossion.transform.rotation);
+                Instantiate(explossion, transform.position, explossion.transform.rotation);
                 sm.PlaySingle(hitClips[1]);
                 gm.balls.Remove(this);
 
@@ -440,7 +438,6 @@ public class Ball : MonoBehaviour {
             // The collider is removed first so this fire ball cannot trigger again before it is
             // destroyed.
             Destroy(GetComponent<SphereCollider>());
-            Ball b = other.GetComponent<Ball>();
             GameObject go = gm.ballBool.GetObject();
             go.transform.position = transform.position;
             // The fire ball hands its velocity to a new plain ball, then removes itself.
@@ -556,7 +553,7 @@ public class Ball : MonoBehaviour {
 
     IEnumerator BallEndRoutine()
     {
-        yield return new WaitForSeconds((Random.Range(0.2f, 1f)));
+        yield return new WaitForSeconds(Random.Range(0.2f, 1f));
         Instantiate(endLevelExplosion, transform.position, Quaternion.identity);
         Destroy(gameObject);
     }
